@@ -33,26 +33,26 @@ public sealed class Dialog_SaveGravshipLaunchPreset : Window
     {
         Text.Font = GameFont.Small;
         Rect rect = inRect.ContractedBy(6f);
-        Rect rect2 = new Rect(rect.x, rect.y, rect.width, Text.LineHeight);
-        Widgets.Label(rect2, "EGL_SavePresetWindowTitle".Translate());
+        Rect titleRect = new Rect(rect.x, rect.y, rect.width, Text.LineHeight);
+        Widgets.Label(titleRect, "EGL_SavePresetWindowTitle".Translate());
 
-        Rect rect3 = new Rect(rect.x, rect2.yMax + 18f, rect.width, Text.LineHeight);
-        Widgets.Label(rect3, "EGL_PresetNameLabel".Translate());
+        Rect nameLabelRect = new Rect(rect.x, titleRect.yMax + 18f, rect.width, Text.LineHeight);
+        Widgets.Label(nameLabelRect, "EGL_PresetNameLabel".Translate());
 
-        Rect rect4 = new Rect(rect.x, rect3.yMax + 8f, rect.width, 32f);
-        presetName = Widgets.TextField(rect4, presetName);
+        Rect nameFieldRect = new Rect(rect.x, nameLabelRect.yMax + 8f, rect.width, 32f);
+        presetName = Widgets.TextField(nameFieldRect, presetName);
 
         // Both buttons are anchored to the bottom edge of the padded area, so the window height
         // sets their position, not the label rows above.
-        Rect rect5 = new Rect(rect.x, rect.yMax - 40f, 160f, 40f);
-        Rect rect6 = new Rect(rect.xMax - 160f, rect.yMax - 40f, 160f, 40f);
+        Rect cancelRect = new Rect(rect.x, rect.yMax - 40f, 160f, 40f);
+        Rect saveRect = new Rect(rect.xMax - 160f, rect.yMax - 40f, 160f, 40f);
 
-        if (Widgets.ButtonText(rect5, "CancelButton".Translate()))
+        if (Widgets.ButtonText(cancelRect, "CancelButton".Translate()))
         {
             Close();
         }
 
-        if (Widgets.ButtonText(rect6, "EGL_SavePreset".Translate()))
+        if (Widgets.ButtonText(saveRect, "EGL_SavePreset".Translate()))
         {
             Save();
         }
