@@ -40,24 +40,24 @@ public static class GravshipLaunchPresetService
 
     public static string GetSuggestedPresetName()
     {
-        string text = "EGL_DefaultPresetName".Translate().Resolve();
+        string defaultName = "EGL_DefaultPresetName".Translate().Resolve();
         if (Manager == null || Manager.Presets.Count == 0)
         {
-            return text;
+            return defaultName;
         }
 
         // Counting starts one past the number of presets. With two presets, the first try is the
         // default name plus " 3", then " 4" and so on, until GetPreset finds no case-insensitive
         // match.
-        int num = Manager.Presets.Count + 1;
-        string text2 = text + " " + num;
-        while (Manager.GetPreset(text2) != null)
+        int number = Manager.Presets.Count + 1;
+        string candidateName = defaultName + " " + number;
+        while (Manager.GetPreset(candidateName) != null)
         {
-            num++;
-            text2 = text + " " + num;
+            number++;
+            candidateName = defaultName + " " + number;
         }
 
-        return text2;
+        return candidateName;
     }
 
     public static GravshipLaunchPreset Capture(Dialog_BeginGravshipLaunch dialog, string presetName)
@@ -71,24 +71,24 @@ public static class GravshipLaunchPresetService
             boardColonyMechs = BoardColonyMechsRef(dialog)
         };
 
-        foreach (RitualRole allRoles in assignments.AllRolesForReading)
+        foreach (RitualRole role in assignments.AllRolesForReading)
         {
             // Pawns whose load ID is null or empty are dropped.
-            List<string> list = (from pawn in assignments.AssignedPawns(allRoles)
+            List<string> pawnIds = (from pawn in assignments.AssignedPawns(role)
                 select GetPawnId(pawn) into id
                 where !id.NullOrEmpty()
                 select id).ToList();
             // Roles with no pawns are not stored, so a preset lists only the roles that were
             // filled.
-            if (list.Count == 0)
+            if (pawnIds.Count == 0)
             {
                 continue;
             }
 
             gravshipLaunchPreset.rolePresets.Add(new GravshipLaunchRolePreset
             {
-                roleId = allRoles.id,
-                pawnIds = list
+                roleId = role.id,
+                pawnIds = pawnIds
             });
         }
 
@@ -105,26 +105,26 @@ public static class GravshipLaunchPresetService
         RitualRoleAssignments assignments = AssignmentsRef(dialog);
         // Maps load ID to candidate pawn, keeping the first pawn when IDs repeat so ToDictionary
         // cannot fail on a duplicate key. Only pawns that can join this launch can be matched.
-        Dictionary<string, Pawn> dictionary = (from pawn in assignments.AllCandidatePawns
+        Dictionary<string, Pawn> candidatesById = (from pawn in assignments.AllCandidatePawns
             where pawn != null
             group pawn by GetPawnId(pawn) into grouping
             where !grouping.Key.NullOrEmpty()
-            select grouping).ToDictionary((IGrouping<string, Pawn> grouping) => grouping.Key, (IGrouping<string, Pawn> grouping) => grouping.First());
+            select grouping).ToDictionary(grouping => grouping.Key, grouping => grouping.First());
         // Forced pawns stay where they are. Looping over a copy lets RemoveParticipant change the
         // live collection without breaking the loop.
-        foreach (Pawn item in assignments.Participants.ToList())
+        foreach (Pawn participant in assignments.Participants.ToList())
         {
-            if (!assignments.Forced(item))
+            if (!assignments.Forced(participant))
             {
-                assignments.RemoveParticipant(item);
+                assignments.RemoveParticipant(participant);
             }
         }
 
-        foreach (Pawn item2 in assignments.SpectatorsForReading.ToList())
+        foreach (Pawn spectator in assignments.SpectatorsForReading.ToList())
         {
-            if (!assignments.Forced(item2))
+            if (!assignments.Forced(spectator))
             {
-                assignments.RemoveParticipant(item2);
+                assignments.RemoveParticipant(spectator);
             }
         }
 
@@ -134,7 +134,7 @@ public static class GravshipLaunchPresetService
         BoardColonyAnimalsRef(dialog) = preset.boardColonyAnimals;
         BoardColonyMechsRef(dialog) = preset.boardColonyMechs;
         // Counts every saved pawn ID that could not be placed as saved.
-        int num = 0;
+        int missingCount = 0;
         foreach (GravshipLaunchRolePreset rolePreset in preset.rolePresets)
         {
             // A role whose ID no longer exists is skipped, and its pawns are not added to the
@@ -147,9 +147,9 @@ public static class GravshipLaunchPresetService
 
             foreach (string pawnId in rolePreset.pawnIds)
             {
-                if (!dictionary.TryGetValue(pawnId, out var pawn))
+                if (!candidatesById.TryGetValue(pawnId, out var pawn))
                 {
-                    num++;
+                    missingCount++;
                     continue;
                 }
 
@@ -159,7 +159,7 @@ public static class GravshipLaunchPresetService
                 {
                     if (assignments.ForcedRole(pawn)?.id != role.id)
                     {
-                        num++;
+                        missingCount++;
                     }
 
                     continue;
@@ -167,7 +167,7 @@ public static class GravshipLaunchPresetService
 
                 if (!assignments.TryAssign(pawn, role, out _))
                 {
-                    num++;
+                    missingCount++;
                 }
             }
         }
@@ -177,26 +177,26 @@ public static class GravshipLaunchPresetService
         // TryAssignSpectate fails give a count of 2.
         foreach (string spectatorPawnId in preset.spectatorPawnIds)
         {
-            if (!dictionary.TryGetValue(spectatorPawnId, out var pawn2))
+            if (!candidatesById.TryGetValue(spectatorPawnId, out var spectatorPawn))
             {
-                num++;
+                missingCount++;
                 continue;
             }
 
-            if (assignments.Forced(pawn2))
+            if (assignments.Forced(spectatorPawn))
             {
                 continue;
             }
 
-            if (!assignments.TryAssignSpectate(pawn2))
+            if (!assignments.TryAssignSpectate(spectatorPawn))
             {
-                num++;
+                missingCount++;
             }
         }
 
         NotifyAssignmentsChanged(dialog);
 
-        return new GravshipLaunchPresetApplyResult(num);
+        return new GravshipLaunchPresetApplyResult(missingCount);
     }
 
     /// <summary>
