@@ -45,24 +45,24 @@ public static class Dialog_BeginGravshipLaunch_DoRightColumn_Patch
         Rect checkboxRect = new Rect(topSection.x, topSection.y, qualityColumnWidth, checkboxHeight);
         // The private fields are copied into locals so CheckboxLabeled can toggle them by ref.
         // They are written back after drawing.
-        bool flag = ForceVisitorsToLeaveRef.Invoke(__instance);
-        bool flag2 = BoardColonyAnimalsRef.Invoke(__instance);
-        bool flag3 = BoardColonyMechsRef.Invoke(__instance);
-        Widgets.CheckboxLabeled(checkboxRect, "GravshipForceVisitorsToLeaveLabel".Translate(), ref flag);
+        bool forceVisitorsToLeave = ForceVisitorsToLeaveRef.Invoke(__instance);
+        bool boardColonyAnimals = BoardColonyAnimalsRef.Invoke(__instance);
+        bool boardColonyMechs = BoardColonyMechsRef.Invoke(__instance);
+        Widgets.CheckboxLabeled(checkboxRect, "GravshipForceVisitorsToLeaveLabel".Translate(), ref forceVisitorsToLeave);
         TooltipHandler.TipRegion(checkboxRect, "GravshipForceVisitorsToLeaveTooltip".Translate());
         checkboxRect.y += checkboxHeight;
-        Widgets.CheckboxLabeled(checkboxRect, "GravshipBoardColonyAnimalsLabel".Translate(), ref flag2);
+        Widgets.CheckboxLabeled(checkboxRect, "GravshipBoardColonyAnimalsLabel".Translate(), ref boardColonyAnimals);
         TooltipHandler.TipRegion(checkboxRect, "GravshipBoardColonyAnimalsTooltip".Translate());
         if (ModsConfig.BiotechActive)
         {
             checkboxRect.y += checkboxHeight;
-            Widgets.CheckboxLabeled(checkboxRect, "GravshipBoardColonyMechsLabel".Translate(), ref flag3);
+            Widgets.CheckboxLabeled(checkboxRect, "GravshipBoardColonyMechsLabel".Translate(), ref boardColonyMechs);
             TooltipHandler.TipRegion(checkboxRect, "GravshipBoardColonyMechsTooltip".Translate());
         }
 
-        ForceVisitorsToLeaveRef.Invoke(__instance) = flag;
-        BoardColonyAnimalsRef.Invoke(__instance) = flag2;
-        BoardColonyMechsRef.Invoke(__instance) = flag3;
+        ForceVisitorsToLeaveRef.Invoke(__instance) = forceVisitorsToLeave;
+        BoardColonyAnimalsRef.Invoke(__instance) = boardColonyAnimals;
+        BoardColonyMechsRef.Invoke(__instance) = boardColonyMechs;
 
         // The preset button row sits 6 below the checkboxes and holds two 196-wide buttons with a
         // 10 gap between them, 402 in total, the same as the quality column.
